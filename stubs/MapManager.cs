@@ -186,9 +186,9 @@ namespace Cadcorp.SIS.GisLink.Library
 
         public void AddToList(string list)
         {
-            List<MapObject> items = List(list);
-            items.Add(this.openItems[this.openItems.Count - 1]);
-            this.lists[list] = items;
+            List<MapObject> listed = List(list);
+            listed.Add(this.openItems[this.openItems.Count - 1]);
+            this.lists[list] = listed;
         }
 
         public int GetNumSelEx()
