@@ -19,7 +19,6 @@ namespace Cadcorp.CopyAttributes.Example
         public static void Main()
         {
             SisApplication application = new SisApplication();
-            List<object> programs = new List<object>();
             string addinFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Addins", "Copy Attributes");
 
             // The add-in's own dependencies are found in its folder, as the host finds them.
@@ -30,7 +29,7 @@ namespace Cadcorp.CopyAttributes.Example
             };
             foreach (Type type in Assembly.LoadFrom(Path.Combine(addinFolder, "Cadcorp.CopyAttributes.dll")).GetTypes().Where(t => t.IsDefined(typeof(GisLinkProgramAttribute), false)))
             {
-                programs.Add(Activator.CreateInstance(type, application));
+                Activator.CreateInstance(type, application);
             }
 
             SisRibbonGroup group = application.RibbonGroup;
