@@ -31,7 +31,7 @@ namespace Cadcorp.CopyAttributes
                 // Undefined attribute or dataset id
             }
 
-            string[] primarySplit = primaryColList.Trim().ToUpper().Split(',');
+            string[] primarySplit = primaryColList.Trim().ToUpper().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             string[] compareSplit = compareColList.Trim().ToUpper().Split(',');
             
             return this.CompareLists(primarySplit, compareSplit);

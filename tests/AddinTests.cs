@@ -147,17 +147,22 @@ namespace Cadcorp.CopyAttributes.Tests
             Assert.Equal(name, Item(20)["NAME$"]);
         }
 
-        [Fact]
-        public void ACursorSourceIsComparedByItsColumns()
+        /// <summary>
+        /// Columns that cannot be read match nothing.
+        /// </summary>
+        [Theory]
+        [InlineData("_columns$=NAME,AGE", "_columns$=NAME", "Elm")]
+        [InlineData("_bSQLBased&=1", "_bSQLBased&=1", "Yew")]
+        public void ACursorSourceIsComparedByItsColumns(string sourceColumns, string targetColumns, string name)
         {
-            this.map.AddDataset(2, "_class$=ACursorDts", "_columns$=NAME,AGE");
+            this.map.AddDataset(2, "_class$=ACursorDts", sourceColumns);
             this.map.AddOverlay(2, 2, "_status&=3");
             this.map.AddItem(20, 2, "_class$=Point", "NAME$=Elm");
-            this.map.AddDataset(3, "_class$=ACursorDts", "_columns$=NAME");
+            this.map.AddDataset(3, "_class$=ACursorDts", targetColumns);
             this.map.AddOverlay(3, 3, "_status&=3");
             this.map.AddItem(30, 3, "_class$=Point", "NAME$=Yew");
             Assert.Equal(1, this.Click("Copy Attributes", 30, 20));
-            Assert.Equal("Elm", Item(30)["NAME$"]);
+            Assert.Equal(name, Item(30)["NAME$"]);
         }
 
         [Fact]
