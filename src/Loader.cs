@@ -134,6 +134,9 @@ namespace Cadcorp.CopyAttributes
         {
             MapManager sis = (MapManager)e.MapManager;
 
+            // A source saved by Copy Selected would stand first in the copy list, so it is dropped.
+            this.clearCopySelected(sis, Consts.COPY_FROM);
+
             try
             {
                 // Check which item was selected first and assume it is the group

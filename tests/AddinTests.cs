@@ -100,13 +100,23 @@ namespace Cadcorp.CopyAttributes.Tests
             }
         }
 
-        [Fact]
-        public void CopyAttributesCopiesTheSecondSelectedOntoTheFirstButNotData()
+        /// <summary>
+        /// A source saved by Copy Selected is dropped, not taken as this copy's source.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CopyAttributesCopiesTheSecondSelectedOntoTheFirstButNotData(bool sourceSaved)
         {
+            if (sourceSaved)
+            {
+                this.Click("Copy Selected", 11);
+            }
             Assert.Equal(0, this.Click("Copy Attributes", 11, 10));
             Assert.Equal("Oak", Item(11)["NAME$"]);
             Assert.Equal(12.5, Item(11)["HEIGHT#"]);
             Assert.False(Item(11).ContainsKey("PHOTO%"));
+            Assert.False(this.Button("Paste Multiple").Enabled);
         }
 
         [Theory]
