@@ -234,7 +234,7 @@ namespace Cadcorp.CopyAttributes
                 {
                     // Data attributes and unknown suffixes are skipped, not copied.
                     case '%': // Data
-                        continue;
+                        break;
                     case '$': // Text
                         string strAttr = sis.GetStr(0, 0, attr);
                         sis.SetListStr(toList, attr, strAttr);
@@ -252,8 +252,10 @@ namespace Cadcorp.CopyAttributes
                         sis.SetListProperty(toList, attr, objAttr);
                         break;
                     default:
-                        continue;
+                        break;
                 }
+
+                sis.CloseItem();
             }
         }
 
