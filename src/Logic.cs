@@ -298,14 +298,14 @@ namespace Cadcorp.CopyAttributes
         /// <summary>
         /// True only when every dataset in the list has at least one overlay whose status is at
         /// least minStatus. A dataset with no overlays shows an error and is skipped, not counted
-        /// as failing.
+        /// as failing; an empty or unreadable list has no dataset to fail.
         /// </summary>
         public Boolean isListMinStatus(MapManager sis, string listName, int minStatus)
         {
 
             List<int> Datasets = this.getDatasetIDsFromList(sis, listName);
 
-            foreach (int DatasetID in Datasets)
+            foreach (int DatasetID in Datasets ?? new List<int>())
             {
                 Boolean minStatusMet = false;
 
