@@ -141,14 +141,14 @@ namespace Cadcorp.CopyAttributes
             {
                 // Check which item was selected first and assume it is the group
                 sis.OpenSel(0);
-                bool firstSelBgroup = sis.GetStr(0, 0, "_class$") == "Group";
+                bool firstSelIsGroup = sis.GetStr(0, 0, "_class$") == "Group";
                 sis.CloseItem();
 
                 sis.OpenSel(1);
-                bool firstSelNotgroup = sis.GetStr(0, 0, "_class$") == "Group";
+                bool secondSelIsGroup = sis.GetStr(0, 0, "_class$") == "Group";
                 sis.CloseItem();
 
-                if (firstSelBgroup == true && firstSelNotgroup == false)
+                if (firstSelIsGroup == true && secondSelIsGroup == false)
                 {
                     CopyAttr.addSelectedItemsToNamedLists(sis, 0, 1);
                 }
